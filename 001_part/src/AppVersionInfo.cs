@@ -33,4 +33,20 @@ public sealed class AppVersionInfo
     }
 
     #endregion
+
+    #region Host key
+
+    /// <summary>
+    /// A key of this host and product: the hash of the machine name, product name and version.
+    /// </summary>
+    public string GetHostKey()
+    {
+        using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+        {
+            byte[] hash = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(System.Environment.MachineName + "|" + productName + "|" + productVersion));
+            return System.BitConverter.ToString(hash).Replace("-", string.Empty);
+        }
+    }
+
+    #endregion
 }

@@ -355,10 +355,10 @@ public sealed class DirectoryProvisioner
     int num = 0;
     // The site-level list is the default. When a project is given, its own list replaces the site
     // list entirely rather than being merged with it.
-    List<string> ff = config.Backoff.Items;
+    List<string> ff = config.Backoff.Paths;
     if (project != null)
     {
-      ff = project.Paths.Items;
+      ff = project.Paths.Paths;
       result.Note = StringTable.Get(-1177853623);
     }
     // The note is chosen before this check, so a null target still reports the right scope with
@@ -516,10 +516,10 @@ public sealed class DirectoryProvisioner
     result.Note = StringTable.Get(-1177849940);
     result.Key = StringTable.Get(-1177856458);
     result.Value = null;
-    List<string> fc = config.Diagnostics.Values;
+    List<string> fc = config.Diagnostics.Names;
     if (project != null)
     {
-      fc = project.Names.Values;
+      fc = project.Names.Names;
       result.Note = StringTable.Get(-1177849965);
     }
     if (target == null)
@@ -629,10 +629,10 @@ public sealed class DirectoryProvisioner
     result.Note = StringTable.Get(-1177850191);
     result.Key = StringTable.Get(-1177856458);
     result.Value = null;
-    List<string> fe = config.Clock.Entries;
+    List<string> fe = config.Clock.Tags;
     if (project != null)
     {
-      fe = project.Tags.Entries;
+      fe = project.Tags.Tags;
       result.Note = StringTable.Get(-1177850213);
     }
     if (target == null)

@@ -41,4 +41,11 @@ public sealed class Document
         this.key = s;
         this.Token = AccessHelper.GetRandomString(8);
     }
+
+    // For the plan file: XmlSerializer sets the key through SetKey.
+    public string Key
+    {
+        get { return GetKey(); }
+        set { SetKey(value); }
+    }
 }

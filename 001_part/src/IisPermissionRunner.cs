@@ -60,7 +60,7 @@ public sealed partial class IisPermissionRunner
             }
         }
         mainform = entrymain;
-        exchangeMimeType = mainform.options.IisVersion;
+        exchangeMimeType = mainform.options.MajorVersion;
         b_excmime = mainform.keepTagsCheck.Checked;
         b_srccheck = mainform.overwriteCheck.Checked;
         b_rwo = mainform.trimCheck.Checked;
@@ -2169,17 +2169,46 @@ public sealed partial class IisPermissionRunner
     private sealed partial class EntryContext
     {
         public JobConfig entry;
+
+        /// <summary>
+        /// The pool named as the job's original Token, which Scan_exchange_sites keeps in Location.
+        /// </summary>
+        public bool MatchesFolder(Timeline pool)
+        {
+            return pool.Name.Equals(entry.Location, StringComparison.OrdinalIgnoreCase);
+        }
     }
 
     private sealed partial class ChildContext
     {
         public EntryContext parent;
         public ProjectConfig child;
+
+        /// <summary>
+        /// The pool named as the child's original pool, which Scan_exchange_sites keeps in Region.
+        /// </summary>
+        public bool MatchesChildFolder(Timeline pool)
+        {
+            return pool.Name.Equals(child.Region, StringComparison.OrdinalIgnoreCase);
+        }
     }
 
     private sealed partial class MappingContext
     {
         public AccountInfo mapping;
+
+        /// <summary>
+        /// The site or child whose anonymous user is the account.
+        /// </summary>
+        public bool Matches(JobConfig site)
+        {
+            return site.GetName().Equals(mapping.Name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public bool Matches(ProjectConfig child)
+        {
+            return child.GetPrimaryValue().Equals(mapping.Name, StringComparison.OrdinalIgnoreCase);
+        }
     }
 
     /// <summary>

@@ -2003,7 +2003,7 @@ public sealed class IisSiteManager {
         Setting result = new Setting(ResultStatus.UNEXPECTED_CATCH, string.Empty, null, string.Empty);
         result.Key = StringTable.Get(-1177856458);
         result.Note = StringTable.Get(-1177845984);
-        List<string> list = (project != null) ? project.Names.Entries : job.Diagnostics.Entries;
+        List<string> list = (project != null) ? project.Names.Names : job.Diagnostics.Names;
         string text = string.Empty;
         string text2 = string.Empty;
         try {
@@ -2104,7 +2104,7 @@ public sealed class IisSiteManager {
         string text = string.Empty;
         int num = 0;
         string text2 = string.Empty;
-        List<string> hsts = (project != null) ? project.Paths.Values : job.Backoff.Values;
+        List<string> hsts = (project != null) ? project.Paths.Paths : job.Backoff.Paths;
         try {
             if (hsts.Count > 0) {
                 using (Microsoft.Web.Administration.ServerManager serverManager = new Microsoft.Web.Administration.ServerManager()) {
@@ -2157,13 +2157,13 @@ public sealed class IisSiteManager {
         try {
             // The gate always tests job.Clock. When project is set, project.Tags is what gets
             // applied, so those tags are skipped whenever the job's list is empty.
-            if (job.Clock.Items.Count > 0) {
+            if (job.Clock.Tags.Count > 0) {
                 using (Microsoft.Web.Administration.ServerManager serverManager = new Microsoft.Web.Administration.ServerManager()) {
                     text = job.Description;
                     if (project != null) {
                         text = text + StringTable.Get(-1177854140) + project.Alias;
                     }
-                    List<string> list = (project != null) ? project.Tags.Items : job.Clock.Items;
+                    List<string> list = (project != null) ? project.Tags.Tags : job.Clock.Tags;
                     Microsoft.Web.Administration.ConfigurationSection section = this.GetSection(serverManager, StringTable.Get(-1177846485), text, false);
                     Microsoft.Web.Administration.ConfigurationElementCollection collection = section.GetCollection(StringTable.Get(-1177846513));
                     foreach (string text2 in list) {

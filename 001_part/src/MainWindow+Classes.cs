@@ -513,6 +513,12 @@ public sealed class HostPortEntry
 
     #region Constructor
 
+    // For the plan file: XmlSerializer sets the fields.
+    public HostPortEntry()
+    {
+        Host = Port = Target = string.Empty;
+    }
+
     /// <summary>
     /// Text is split on colons. Fewer than three parts leave the whole first part as Target with
     /// Host and Port empty; three or more give Host, Port, Target, and parts past the third are

@@ -76,6 +76,13 @@ public sealed class ProjectConfig
         primaryValue = newValue;
     }
 
+    // For the plan file: XmlSerializer sets the value through SetPrimaryValue.
+    public string PrimaryValue
+    {
+        get { return GetPrimaryValue(); }
+        set { SetPrimaryValue(value); }
+    }
+
     public string GetSecondaryValue()
     {
         return secondaryValue;

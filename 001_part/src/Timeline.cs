@@ -50,5 +50,10 @@ public sealed partial class Timeline
         public NameFilter()
         {
         }
+
+        public bool Matches(ComponentInfo item)
+        {
+            return item.Title == TargetName;
+        }
     }
 }

@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Resources;
 using System.DirectoryServices;
 using System.DirectoryServices.AccountManagement;
-using System.DirectoryServices.ActiveDirectory;
 using System.Linq;
 using System.Management;
 using System.Runtime.InteropServices;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.DirectoryServices;
-using Microsoft.Web.Administration;
 using Microsoft.Win32;
 
 namespace FixPwd
