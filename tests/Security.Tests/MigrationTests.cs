@@ -68,6 +68,19 @@ namespace Security.Tests
             return runner;
         }
 
+        /// <summary>
+        /// Pumps the window's messages until the run ends, and returns the summary file's text
+        /// (removed, as the runner writes it beside the program).
+        /// </summary>
+        static string Finish(MainForm form, IisPermissionRunner runner)
+        {
+            WaitForEnd(form);
+            string file = TestSupport.Field<string>(runner, "cfg");
+            string text = File.Exists(file) ? File.ReadAllText(file) : null;
+            File.Delete(file);
+            return text;
+        }
+
         static void WaitForEnd(MainForm form)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -112,6 +125,8 @@ namespace Security.Tests
             {
                 Assert.Equal(new[] { "Shop", "Blog" }, form.albums.Select(j => j.Description));
                 Assert.Equal("shop_web", form.albums[0].GetName());
+                Assert.Equal("Shop2pass", form.albums[0].GetLabel());
+                Assert.Equal("Edit0rpass", form.files[0].Token);
                 Assert.Equal(new[] { "ShopPool", "BlogPool" }, form.folders.Select(t => t.Name));
                 Assert.Equal("ftp_editor", form.files[0].GetKey());
                 Assert.Equal("Ann4pass", form.tracks[0].Sessions[0].Token);
@@ -142,8 +157,7 @@ namespace Security.Tests
             TestSupport.WriteFile(dir, "applicationHost.config", AppHost());
             using (MainForm form = Window(dir))
             {
-                IisPermissionRunner runner = Start(form);
-                WaitForEnd(form);
+                string summary = Finish(form, Start(form));
 
                 XmlDocument config = Xml(dir, "applicationHost.config");
                 XmlElement shop = (XmlElement)config.SelectSingleNode("//sites/site[@name='Shop']");
@@ -162,7 +176,8 @@ namespace Security.Tests
                 Assert.Equal("editor_anna", accounts.SelectSingleNode("/adsi/entry[@name='WebEditors' and @class='Group']/property[@name='Member']/value").InnerText);
 
                 Assert.Contains("Shop", Column(form, 2));
-                string summary = File.ReadAllText(TestSupport.Field<string>(runner, "cfg"));
+                // The pools go to a section whose path is a hidden string: the step reports them.
+                Assert.Contains("ShopPool", Column(form, 2));
                 Assert.Contains("shop_web" + StringTable.Get(-1177856513) + "Shop2pass", summary);
                 Assert.Contains("editor_anna" + StringTable.Get(-1177856513) + "Ann4pass", summary);
             }
@@ -176,8 +191,7 @@ namespace Security.Tests
             using (MainForm form = Window(dir))
             {
                 Assert.Equal("3 " + StringTable.Get(-1177862876) + " Legacy", form.groupCombo.Items[0]);
-                Start(form);
-                WaitForEnd(form);
+                Finish(form, Start(form));
 
                 XmlDocument store = Xml(dir, "adsi.xml");
                 string pools = StringTable.Get(-1177854092) + Environment.MachineName + StringTable.Get(-1177850580);
@@ -201,8 +215,7 @@ namespace Security.Tests
                 form.exportCheckThree.Checked = true;
                 form.exportRadioOne.Checked = true;
                 form.exportPathBox.Text = "mig";
-                Start(form);
-                WaitForEnd(form);
+                Finish(form, Start(form));
 
                 Assert.Equal(new[] { "ShopPool", "BlogPool" }, form.albums.Select(j => j.Location));
                 Assert.All(form.albums, j => Assert.StartsWith("mig" + StringTable.Get(-1177863277), j.Token));
