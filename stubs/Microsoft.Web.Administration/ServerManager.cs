@@ -200,6 +200,19 @@ namespace Microsoft.Web.Administration
             return added;
         }
 
+        /// <summary>
+        /// A new child element with the given attribute names and values.
+        /// </summary>
+        internal static XmlElement Append(XmlElement parent, string tag, params string[] attributes)
+        {
+            XmlElement added = (XmlElement)parent.AppendChild(parent.OwnerDocument.CreateElement(tag));
+            for (int i = 0; i + 1 < attributes.Length; i += 2)
+            {
+                added.SetAttribute(attributes[i], attributes[i + 1]);
+            }
+            return added;
+        }
+
         internal static XmlElement Child(XmlElement parent, string name, bool create)
         {
             string tag = Encode(name);

@@ -42,15 +42,9 @@ namespace Microsoft.Web.Administration
             XmlElement template = added.detached;
             template.SetAttribute("name", name);
             template.SetAttribute("id", (id + 1).ToString(CultureInfo.InvariantCulture));
-            XmlElement application = (XmlElement)template.AppendChild(template.OwnerDocument.CreateElement("application"));
-            application.SetAttribute("path", "/");
-            XmlElement directory = (XmlElement)application.AppendChild(template.OwnerDocument.CreateElement("virtualDirectory"));
-            directory.SetAttribute("path", "/");
-            directory.SetAttribute("physicalPath", physicalPath);
-            XmlElement bindings = (XmlElement)template.AppendChild(template.OwnerDocument.CreateElement("bindings"));
-            XmlElement binding = (XmlElement)bindings.AppendChild(template.OwnerDocument.CreateElement("binding"));
-            binding.SetAttribute("protocol", "http");
-            binding.SetAttribute("bindingInformation", "*:" + port.ToString(CultureInfo.InvariantCulture) + ":");
+            XmlElement application = ServerManager.Append(template, "application", "path", "/");
+            ServerManager.Append(application, "virtualDirectory", "path", "/", "physicalPath", physicalPath);
+            ServerManager.Append(ServerManager.Append(template, "bindings"), "binding", "protocol", "http", "bindingInformation", "*:" + port.ToString(CultureInfo.InvariantCulture) + ":");
             return Add(added);
         }
     }
@@ -176,9 +170,7 @@ namespace Microsoft.Web.Administration
         {
             Application added = CreateElement("application");
             added.detached.SetAttribute("path", path);
-            XmlElement directory = (XmlElement)added.detached.AppendChild(added.detached.OwnerDocument.CreateElement("virtualDirectory"));
-            directory.SetAttribute("path", "/");
-            directory.SetAttribute("physicalPath", physicalPath);
+            ServerManager.Append(added.detached, "virtualDirectory", "path", "/", "physicalPath", physicalPath);
             return Add(added);
         }
     }
