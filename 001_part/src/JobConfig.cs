@@ -80,16 +80,6 @@ public sealed class JobConfig
     }
 
     /// <summary>
-    /// Setting a non-empty user always makes a new eight-character password; an empty user
-    /// clears it.
-    /// </summary>
-    public void SetName(string value)
-    {
-        label = AccessHelper.IsEmpty(value) ? string.Empty : AccessHelper.CreateRandomString(8);
-        name = value;
-    }
-
-    /// <summary>
     /// The anonymous user's password.
     /// </summary>
     public string GetLabel()
@@ -102,11 +92,11 @@ public sealed class JobConfig
         label = value;
     }
 
-    // For the plan file: XmlSerializer sets the user first, then its password.
+    // For the plan file.
     public string AnonymousUser
     {
         get { return GetName(); }
-        set { SetName(value); }
+        set { name = value; }
     }
 
     public string AnonymousPassword
