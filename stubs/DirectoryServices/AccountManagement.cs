@@ -60,11 +60,6 @@ namespace System.DirectoryServices.AccountManagement
 
         public string Name { get; set; }
 
-        public string SamAccountName
-        {
-            get { return Name; }
-        }
-
         internal string EntryPath
         {
             get { return PrincipalContext.MachinePath + "/" + Name; }
@@ -171,11 +166,6 @@ namespace System.DirectoryServices.AccountManagement
             set { changes["UserFlags"] = new object[] { value ? Flags | DONT_EXPIRE_PASSWD : Flags & ~DONT_EXPIRE_PASSWD }; }
         }
 
-        public bool? Enabled
-        {
-            get { return (Flags & ACCOUNTDISABLE) == 0; }
-        }
-
         /// <summary>
         /// Takes effect at once on a saved user, at Save on a new one.
         /// </summary>
@@ -238,11 +228,6 @@ namespace System.DirectoryServices.AccountManagement
         {
             group = owner;
             names = stored;
-        }
-
-        public int Count
-        {
-            get { return names.Count; }
         }
 
         public bool Contains(Principal principal)

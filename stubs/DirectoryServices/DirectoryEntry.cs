@@ -356,11 +356,6 @@ namespace System.DirectoryServices
             }
             throw new COMException("There is no such object on the server.");
         }
-
-        public DirectoryEntry Find(string name)
-        {
-            return Find(name, null);
-        }
     }
 
     public class PropertyCollection

@@ -291,11 +291,6 @@ namespace Microsoft.Web.Administration
             return item;
         }
 
-        public T CreateElement()
-        {
-            return CreateElement(itemTag == null ? "add" : ServerManager.Decode(itemTag));
-        }
-
         public T Add(T element)
         {
             return AddAt(-1, element);
