@@ -82,6 +82,7 @@ public sealed class DirectoryProvisioner
           }
         }
       }
+      root.Dispose();
     }
     return result;
   }
@@ -132,13 +133,13 @@ public sealed class DirectoryProvisioner
           // no partial site is left behind.
           if (num > 0)
           {
-            // The array is sized by counting entries whose text is non-empty, but the loop below
-            // writes every entry. If any entry yields an empty string, the write goes past the end
-            // and throws, and CreateSite reports an error.
+            // The array is sized by counting entries whose text is non-empty, and the loop below
+            // writes only those entries.
             object[] results = new object[config.Steps.Count<HostPortEntry>(entry => !string.IsNullOrEmpty(entry.ToString()))];
             int index = 0;
             foreach (HostPortEntry entry in config.Steps)
-              results[index++] = entry.ToString();
+              if (!string.IsNullOrEmpty(entry.ToString()))
+                results[index++] = entry.ToString();
             directoryEntry = root.Children.Add(num.ToString(), StringTable.Get(-1177852689));
             directoryEntry.Properties[StringTable.Get(-1177854148)].Value = (object) config.Description;
             directoryEntry.Properties[StringTable.Get(-1177852739)].Value = (object) results;
@@ -242,6 +243,10 @@ public sealed class DirectoryProvisioner
         result.Value = (object) ex;
         this.WriteLog(string.Format(StringTable.Get(-1177858763), (object) config.Description, (object) ex.ToString()));
       }
+      finally
+      {
+        root.Dispose();
+      }
     }
     return result;
   }
@@ -260,10 +265,9 @@ public sealed class DirectoryProvisioner
       {
         string str = string.Empty;
         int index = 0;
-        // The array is sized by the same non-empty count that the loop below uses, so the index
-        // stays in range. An entry that yields only whitespace is counted here but skipped after
-        // Trim, which leaves a null slot at the end of the array.
-        object[] results = new object[config.Fallbacks.Count<HostPortEntry>(entry => !string.IsNullOrEmpty(entry.ToString()))];
+        // The array is sized by the same non-empty count, after Trim, that the loop below uses, so
+        // the index stays in range and no slot is left empty.
+        object[] results = new object[config.Fallbacks.Count<HostPortEntry>(entry => !string.IsNullOrEmpty(entry.ToString().Trim()))];
         foreach (HostPortEntry entry in config.Fallbacks)
         {
           string s = entry.ToString().Trim();

@@ -1741,7 +1741,7 @@ public sealed partial class IisPermissionRunner
                 {
                     string nd = StringTable.Get(-1177866337) + site.Token;
 
-                    string tkey = site.Label.ToLower();
+                    string tkey = ac.Identifier.ToLower();
                     if (!iissites.ContainsKey(tkey))
                     {
                         iissites.Add(tkey, b_ap ? nd : ac.GetPrimaryValue());

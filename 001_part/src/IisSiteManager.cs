@@ -129,17 +129,15 @@ public sealed class IisSiteManager {
                 if (array.Length >= 1) {
                     foreach (string text in array) {
                         // An unknown or misspelled name makes the dictionary indexer throw. The
-                        // empty catch below then returns the flags collected before that name,
-                        // plus Date.
+                        // catch below passes that on, so the caller writes no flags.
                         long num18 = dictionary[text.Trim()];
                         logExtFileFlags |= (Microsoft.Web.Administration.LogExtFileFlags)num18;
                     }
                 }
                 return logExtFileFlags;
             }
-            // Convert.ToInt64 throws on a non-numeric or overflowing value. That exception is
-            // swallowed too, so a bad value gives Date alone. Example: "1048579" is 1048576+2+1,
-            // which gives Host, Time and Date.
+            // Convert.ToInt64 throws on a non-numeric or overflowing value, which is passed on
+            // too. Example: "1048579" is 1048576+2+1, which gives Host, Time and Date.
             long num19 = Convert.ToInt64(value);
             if ((num19 & (long)num) == (long)num) {
                 logExtFileFlags |= Microsoft.Web.Administration.LogExtFileFlags.Date;
@@ -193,6 +191,7 @@ public sealed class IisSiteManager {
                 logExtFileFlags |= Microsoft.Web.Administration.LogExtFileFlags.HttpSubStatus;
             }
         } catch {
+            throw;
         }
         return logExtFileFlags;
     }
@@ -1627,10 +1626,6 @@ public sealed class IisSiteManager {
                         result = this.ApplyDefaultDocumentFiles(serverManager, job, (ProjectConfig)null, job.Description, true);
                     }
                     list.Add(result);
-                    // Runs a third, unconditional pass with flag true and throws away its result.
-                    // In the enabled and plain modes each pass appends another set of elements to
-                    // the same collection.
-                    this.ApplyDefaultDocumentFiles(serverManager, job, (ProjectConfig)null, job.Description, true);
                 }
                 if (job.IsCompressed) {
                     Microsoft.Web.Administration.ConfigurationSection section = this.GetSection(serverManager, StringTable.Get(-1177848542), job.Description, false);
@@ -2155,9 +2150,9 @@ public sealed class IisSiteManager {
         int num = 0;
         string text = string.Empty;
         try {
-            // The gate always tests job.Clock. When project is set, project.Tags is what gets
-            // applied, so those tags are skipped whenever the job's list is empty.
-            if (job.Clock.Tags.Count > 0) {
+            // The gate tests the list that gets applied: project.Tags when project is set, else
+            // job.Clock.
+            if (((project != null) ? project.Tags.Tags : job.Clock.Tags).Count > 0) {
                 using (Microsoft.Web.Administration.ServerManager serverManager = new Microsoft.Web.Administration.ServerManager()) {
                     text = job.Description;
                     if (project != null) {
@@ -2323,11 +2318,7 @@ public sealed class IisSiteManager {
                                 configurationElement[StringTable.Get(-1177861955)] = true;
                                 collection.AddAt(0, configurationElement);
                                 text = string.Format(StringTable.Get(-1177846886), job.Description, array2[0], array2[1]);
-                                // The last group appends no separator. The trim below always drops
-                                // two characters, which assumes a two-character separator at the
-                                // end. When this group added the last entry, its own last two
-                                // characters are cut off instead.
-                                text2 += text;
+                                text2 = text2 + text + StringTable.Get(-1177856521);
                                 this.WriteLog(text);
                             }
                         }

@@ -252,9 +252,9 @@ public sealed class IisDetector
                         siteId = siteId.Substring(siteId.LastIndexOf(StringTable.Get(-1177854140)) + 1);
                         comment = string.Empty;
                         property = child.Properties[StringTable.Get(-1177854148)];
-                        // A missing property gets a fixed fallback name so the entry is still
-                        // listed.
-                        if (property == null)
+                        // A missing or empty property gets a fixed fallback name so the entry is
+                        // still listed.
+                        if (property == null || property.Value == null)
                         {
                             comment = StringTable.Get(-1177856458);
                         }
@@ -268,7 +268,9 @@ public sealed class IisDetector
                         legacyEntry.Version = IisVersion.v6;
                         Sites.Add(legacyEntry);
                     }
+                    current.Dispose();
                 }
+                root.Dispose();
             }
         }
         catch (Exception ex)

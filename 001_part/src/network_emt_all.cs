@@ -37,7 +37,7 @@ public sealed partial class MainForm : System.Windows.Forms.Form
         }
         else
         {
-            return 1;
+            return a1.Order > a2.Order ? 1 : 0;
         }
     }
 
@@ -353,7 +353,6 @@ public sealed class DailyFileLogger
                 swLogOutput = new StreamWriter(strLogFileFullName, true);
                 swLogOutput.AutoFlush = true;
             }
-            LogMode = 1;
             dtLogDate = System.DateTime.Now.Date;
         }
     }

@@ -98,7 +98,9 @@ namespace FixPwd
                         ret.Add(el);
                     }
                 }
+                e.Dispose();
             }
+            de.Dispose();
 
             return ret;
         }
@@ -118,18 +120,20 @@ namespace FixPwd
                 {
                     try
                     {
-                        DirectoryEntry site = new DirectoryEntry(el.SitePath);
-                        // The user name is written back unchanged; only the password differs.
-                        site.Properties["AnonymousUserName"].Value = pwd.Username;
-                        site.Properties["AnonymousUserPass"].Value = pwd.Password;
-                        site.CommitChanges();
+                        using (DirectoryEntry site = new DirectoryEntry(el.SitePath))
+                        {
+                            // The user name is written back unchanged; only the password differs.
+                            site.Properties["AnonymousUserName"].Value = pwd.Username;
+                            site.Properties["AnonymousUserPass"].Value = pwd.Password;
+                            site.CommitChanges();
+                        }
                         st = true;
 
                         log_write("INFO\tUpdate password on site " + el.SiteName + " [" + el.SitePath + "], username [" + pwd.Username + "]");
                     }
                     catch (Exception ed)
                     {
-                        log_write("ERROR\tUpdate password on site " + el.SiteName + " [" + el.SitePath + "], username [" + pwd.Username + "] - " + ed.Data.ToString());
+                        log_write("ERROR\tUpdate password on site " + el.SiteName + " [" + el.SitePath + "], username [" + pwd.Username + "] - " + ed.Message);
                         st = false;
                     }
                 }
@@ -197,7 +201,7 @@ namespace FixPwd
                     }
                     catch (Exception ed)
                     {
-                        log_write("ERROR\tUpdate password on site " + el.SiteName + " , username [" + pwd.Username + "] - " + ed.Data.ToString());
+                        log_write("ERROR\tUpdate password on site " + el.SiteName + " , username [" + pwd.Username + "] - " + ed.Message);
                         st = false;
                     }
 
@@ -255,16 +259,16 @@ namespace FixPwd
 
             try
             {
-                DirectoryEntry myDirectoryEntry = new DirectoryEntry("WinNT://" + Environment.MachineName + ",Computer");
-
                 // Find throws when the account does not exist; the catch logs it and the method
                 // returns false.
-                DirectoryEntry User = myDirectoryEntry.Children.Find(s_username, "User");
-                User.Invoke("SetPassword", new object[] { s_password });
-                // Put replaces all UserFlags with this single flag; other flags the account had
-                // are not kept.
-                User.Invoke("Put", new object[] { "UserFlags", 0x10000 }); // DONT_EXPIRE_PASSWD 
-                User.CommitChanges();
+                using (DirectoryEntry myDirectoryEntry = new DirectoryEntry("WinNT://" + Environment.MachineName + ",Computer"))
+                using (DirectoryEntry User = myDirectoryEntry.Children.Find(s_username, "User"))
+                {
+                    User.Invoke("SetPassword", new object[] { s_password });
+                    // The flags the account has are kept, and DONT_EXPIRE_PASSWD is added to them.
+                    User.Invoke("Put", new object[] { "UserFlags", (int)User.Properties["UserFlags"].Value | 0x10000 }); // DONT_EXPIRE_PASSWD 
+                    User.CommitChanges();
+                }
 
                 st = true;
 

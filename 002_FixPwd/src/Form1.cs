@@ -10,8 +10,8 @@ namespace FixPwd
     public partial class Form1 : Form
     {
         /// <summary>
-        /// Entries from every loaded file are kept here; load_file appends and never clears, so
-        /// picking a second file adds its lines to the first.
+        /// Entries of the loaded file; load_file clears them first, so picking a second file
+        /// replaces the lines of the first.
         /// </summary>
         private List<PwdItemInfo> pwd_list = new List<PwdItemInfo>();
         private Logger log;
@@ -39,6 +39,7 @@ namespace FixPwd
         {
             if (File.Exists(this.txtPwdFile.Text))
             {
+                pwd_list.Clear();
                 try
                 {
                     using (StreamReader sr = new StreamReader(this.txtPwdFile.Text))
@@ -46,9 +47,7 @@ namespace FixPwd
                         string line = "";
                         while ((line = sr.ReadLine()) != null)
                         {
-                            // A line with fewer than three tab-separated fields still adds an
-                            // entry, keeping PwdItem defaults: anonymous type and empty user name
-                            // and password.
+                            // A line with fewer than three tab-separated fields adds no entry.
                             string[] src = line.Trim().Split('\t');
                             PwdItemInfo el = new PwdItemInfo();
                             if (src.Length >= 3)
@@ -76,9 +75,9 @@ namespace FixPwd
 
                                 el.Username = src[1].Trim();
                                 el.Password = src[2].Trim();
-                            }
 
-                            pwd_list.Add(el);
+                                pwd_list.Add(el);
+                            }
                         }
                         
                         sr.Close();
@@ -86,7 +85,7 @@ namespace FixPwd
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Data.ToString(), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -101,7 +100,7 @@ namespace FixPwd
             this.cmbTypeUsers.Items.Add("[--- All users ---]");
             
             // Anonymous and FTP get one bracketed entry each, named after the first such line;
-            // every Windows-user line adds its raw type text.
+            // each Windows-user type text is added once, as it is.
             foreach (PwdItemInfo el in this.pwd_list)
             {
                 if ( el.TypeUser == PwdConst.UTYPE_ANONYMOUSE && anon == false )
@@ -116,7 +115,7 @@ namespace FixPwd
                     ftp = true;
                 }
 
-                if ( el.TypeUser == PwdConst.UTYPE_WINUSER )
+                if ( el.TypeUser == PwdConst.UTYPE_WINUSER && !this.cmbTypeUsers.Items.Contains(el.TypeTxtUser) )
                 {
                     this.cmbTypeUsers.Items.Add(el.TypeTxtUser);
                 }

@@ -55,7 +55,7 @@ namespace FixPwd
             try
             {
                 // If opening fails, the error goes to the Windows event log and log_writer stays
-                // null, so Write drops every line.
+                // null, so Write drops every line until a day change opens the next file.
                 log_writer = new StreamWriter(log_full_name, true, Encoding.UTF8, buffer_size);
                 log_writer.AutoFlush = _flush;
             }
@@ -89,19 +89,18 @@ namespace FixPwd
         private void _need_new_name()
         {
             DateTime NewTime = DateTime.Now;
-            // Only the first day change reopens a file; after that, currDay still advances but the
-            // same writer is kept.
+            // Each day change reopens the file under the new day's name.
             if (NewTime.Date > this.currDay)
             {
                 if (flag != 1)
                 {
-                    log_writer.Close();
+                    if (log_writer != null)
+                        log_writer.Close();
                     log_writer = null;
                     _get_full_name();
                     log_writer = new StreamWriter(log_full_name, true, Encoding.UTF8, this.buffer_size);
                     log_writer.AutoFlush = this.flus_write;
                 }
-                flag = 1;
                 currDay = DateTime.Now.Date;
             }
         }

@@ -1,8 +1,8 @@
 namespace FixPwd
 {
     /// <summary>
-    /// Defaults describe an anonymous user with empty credentials; load_file keeps them for lines
-    /// with fewer than three fields.
+    /// Defaults describe an anonymous user with empty credentials; load_file sets every field from
+    /// a line of three fields.
     /// </summary>
     public class PwdItem
     {

@@ -186,7 +186,7 @@ namespace System.DirectoryServices
         }
     }
 
-    public class DirectoryEntry
+    public class DirectoryEntry : IDisposable
     {
         #region Variables
 
@@ -313,6 +313,13 @@ namespace System.DirectoryServices
         internal XmlElement Stored()
         {
             return AdsiStore.Find(AdsiStore.Load(), path);
+        }
+
+        /// <summary>
+        /// The store is read and written at each call, so there is no handle to release.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         #endregion

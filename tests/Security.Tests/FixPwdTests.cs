@@ -192,7 +192,7 @@ namespace Security.Tests
             string dir = TestSupport.NewStandInDir(7, 5);
             TestSupport.WriteFile(dir, "applicationHost.config", AppHost().Replace("\"Alpha\">" + Anonymous("web_user"), "\"Alpha\">" + Anonymous("ghost")));
             string machine = "WinNT://" + Environment.MachineName;
-            TestSupport.WriteFile(dir, "adsi.xml", "<adsi><entry path=\"" + machine + "/local_ann\" name=\"local_ann\" class=\"User\"><property name=\"Password\"><value>was</value></property></entry></adsi>");
+            TestSupport.WriteFile(dir, "adsi.xml", "<adsi><entry path=\"" + machine + "/local_ann\" name=\"local_ann\" class=\"User\"><property name=\"Password\"><value>was</value></property><property name=\"UserFlags\"><value type=\"System.Int32\">513</value></property></entry></adsi>");
             using (Form1 form = Loaded(dir, "[Windows user]\tghost\tboo\n"))
             {
                 form.chkAdUsers.Checked = false;
@@ -203,7 +203,8 @@ namespace Security.Tests
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(dir, "adsi.xml"));
             Assert.Equal("ann-pass", doc.SelectSingleNode("/adsi/entry[@name='local_ann']/property[@name='Password']/value").InnerText);
-            Assert.Equal("65536", doc.SelectSingleNode("/adsi/entry[@name='local_ann']/property[@name='UserFlags']/value").InnerText);
+            // The account keeps its flags (513: script, normal account) and gets DONT_EXPIRE_PASSWD.
+            Assert.Equal("66049", doc.SelectSingleNode("/adsi/entry[@name='local_ann']/property[@name='UserFlags']/value").InnerText);
         }
 
         [Fact]

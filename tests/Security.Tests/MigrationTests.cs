@@ -32,7 +32,8 @@ namespace Security.Tests
         static string AdsiSites()
         {
             return "<adsi><entry path=\"" + StringTable.Get(-1177854092) + Environment.MachineName + StringTable.Get(-1177854111) + "/3\" name=\"3\" class=\"" + StringTable.Get(-1177854127) + "\">" +
-                "<property name=\"" + StringTable.Get(-1177854148) + "\"><value>Legacy</value></property></entry></adsi>";
+                "<property name=\"" + StringTable.Get(-1177854148) + "\"><value>Legacy</value></property></entry>" +
+                "<entry path=\"" + StringTable.Get(-1177854092) + Environment.MachineName + StringTable.Get(-1177854111) + "/4\" name=\"4\" class=\"" + StringTable.Get(-1177854127) + "\" /></adsi>";
         }
 
         /// <summary>
@@ -157,6 +158,8 @@ namespace Security.Tests
             TestSupport.WriteFile(dir, "applicationHost.config", AppHost());
             using (MainForm form = Window(dir))
             {
+                form.albums[0].Reference = "index.html";
+                form.albums[0].Attachments[0].Tags.Tags.Add("maxUrl:4096");
                 string summary = Finish(form, Start(form));
 
                 XmlDocument config = Xml(dir, "applicationHost.config");
@@ -167,6 +170,10 @@ namespace Security.Tests
                 Assert.NotNull(config.SelectSingleNode("//sites/site[@name='Blog']/bindings/binding[@bindingInformation='*" + Colon + "8080" + Colon + "blog.example.test']"));
                 Assert.NotNull(config.SelectSingleNode("//sites/site[@name='Files']/bindings/binding[@protocol='" + Listed + "']"));
                 Assert.NotNull(config.SelectSingleNode("//sites/site[@name='Uploads']/application/*[@path='" + StringTable.Get(-1177854140) + "ftp_editor' and @physicalPath='" + dir + "/ftp/editor']"));
+                // The site's default documents are written once, and the child's request limits
+                // are written although the site has none.
+                Assert.Equal(1, config.SelectNodes("//location[@path='Shop']//*[@*='index.html']").Count);
+                Assert.NotNull(config.SelectSingleNode("//location[@path='Shop" + StringTable.Get(-1177854140) + "api']//*[@*='maxUrl']"));
 
                 XmlDocument accounts = Xml(dir, "adsi.xml");
                 foreach (string user in new[] { "shop_web", "ftp_editor", "editor_anna" })
@@ -178,6 +185,9 @@ namespace Security.Tests
                 Assert.Contains("Shop", Column(form, 2));
                 // The pools go to a section whose path is a hidden string: the step reports them.
                 Assert.Contains("ShopPool", Column(form, 2));
+                // The permission step reaches the child's own folder (Mono has no ACLs: it reports).
+                string[] groups = Column(form, 1), messages = Column(form, 4);
+                Assert.Contains(Enumerable.Range(0, groups.Length), i => groups[i] == StringTable.Get(-1177870276) && messages[i].Contains(dir + "/www/shop-api"));
                 Assert.Contains("shop_web" + StringTable.Get(-1177856513) + "Shop2pass", summary);
                 Assert.Contains("editor_anna" + StringTable.Get(-1177856513) + "Ann4pass", summary);
             }
@@ -191,6 +201,7 @@ namespace Security.Tests
             using (MainForm form = Window(dir))
             {
                 Assert.Equal("3 " + StringTable.Get(-1177862876) + " Legacy", form.groupCombo.Items[0]);
+                Assert.Equal("4 " + StringTable.Get(-1177862876) + " " + StringTable.Get(-1177856458), form.groupCombo.Items[1]);
                 Finish(form, Start(form));
 
                 XmlDocument store = Xml(dir, "adsi.xml");
@@ -236,6 +247,23 @@ namespace Security.Tests
                 WaitForEnd(form);
                 Assert.Contains(StringTable.Get(-1177863459), Column(form, 3));
                 Assert.False(File.Exists(Path.Combine(dir, "applicationHost.config")));
+            }
+        }
+
+        [Fact]
+        public void TheLogMovesToANewFileOnEachNewDay()
+        {
+            string dir = TestSupport.NewStandInDir(7, 5);
+            DailyFileLogger logger = new DailyFileLogger("day", dir + "/");
+            for (int day = 1; day <= 2; day++)
+            {
+                string folder = Path.Combine(dir, "day" + day) + "/";
+                Directory.CreateDirectory(folder);
+                TestSupport.SetField(logger, "DayLogPath", folder);
+                TestSupport.SetField(logger, "dtLogDate", DateTime.Now.Date.AddDays(-1));
+                logger.Log("line " + day, "HH");
+                Assert.StartsWith(folder, logger.GetFilePath());
+                Assert.True(File.Exists(logger.GetFilePath()), "day " + day);
             }
         }
 

@@ -47,6 +47,16 @@ namespace Security.Tests
 
         public static T Field<T>(object target, string name)
         {
+            return (T)FieldInfo(target, name).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            FieldInfo(target, name).SetValue(target, value);
+        }
+
+        static FieldInfo FieldInfo(object target, string name)
+        {
             Type type = target.GetType();
             FieldInfo info = null;
             while (info == null && type != null)
@@ -54,7 +64,7 @@ namespace Security.Tests
                 info = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 type = type.BaseType;
             }
-            return (T)info.GetValue(target);
+            return info;
         }
     }
 }
